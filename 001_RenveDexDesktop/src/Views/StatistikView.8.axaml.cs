@@ -1,0 +1,14 @@
+using Avalonia.Controls;
+using Avalonia.Markup.Xaml;
+using RenveDex.Desktop.ViewModels;
+
+namespace RenveDex.Desktop.Views;
+
+public partial class StatistikView : UserControl
+{
+    public StatistikView()
+    {
+        // Loads the XAML, including the row templates ZeileMitName and ZeileOhneName.
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,25 @@
+using RenveDex.Core.Modelle;
+
+namespace RenveDex.Core.Dienste;
+
+/// <summary>
+/// Members run from the shortest span to the longest, ending with Gesamt.
+/// </summary>
+public enum Zeitraum
+{
+    Monat,
+    Quartal,
+    Jahr,
+    Gesamt
+}
+
+/// <summary>
+/// Grouping options for price views: by month, by year, per charge, or rolling.
+/// </summary>
+public enum PreisAnsicht
+{
+    Monat,
+    Jahr,
+    Ladung,
+    Gleitend
+}
