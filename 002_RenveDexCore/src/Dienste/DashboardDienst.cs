@@ -60,7 +60,7 @@ public sealed class DashboardDienst(Func<ChargeLogDbContext> kontext)
 		Kennzahlen? vormonat = null;
 		// The previous month is only loaded for the current month. Otherwise Vormonat stays null
 		// and every trend is null.
-		if (zeitraum == Zeitraum.Aktueller_Monat)
+		if (zeitraum == Zeitraum.Monat)
 		{
 			var vm = ZeitraumGrenzen.Vormonat(heute);
 			vormonat = Kennzahlen.Aus(eigene.Where(l => vm.Enthaelt(l.Datum)));

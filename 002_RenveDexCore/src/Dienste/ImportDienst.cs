@@ -123,7 +123,7 @@ public sealed class ImportDienst
                     Longitude = o.Longitude,
                     Betreiber = Eingabe.Optional(o.Betreiber),
                     TarifInfo = Eingabe.Optional(o.TarifInfo),
-                    OrtTyp = Enum.TryParse<OrtTyp>(o.OrtTyp, true, out var ot) ? ot : OrtTyp.Unbekannt,
+                    OrtTyp = Enum.TryParse<OrtTyp>(o.OrtTyp, true, out var ot) ? ot : OrtTyp.Sonstig,
                 };
                 db.LadeOrte.Add(vorhanden);
                 orte.Add(vorhanden);

@@ -12,14 +12,3 @@ public enum Zeitraum
     Jahr,
     Gesamt
 }
-
-/// <summary>
-/// Grouping options for price views: by month, by year, per charge, or rolling.
-/// </summary>
-public enum PreisAnsicht
-{
-    Monat,
-    Jahr,
-    Ladung,
-    Gleitend
-}

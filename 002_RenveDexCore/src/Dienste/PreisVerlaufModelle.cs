@@ -41,6 +41,10 @@ public sealed record PreisPunkt(
 
     // Ein Punkt ohne einen einzigen Tagespreis.
     public bool NurStandardpreis => LadungenMitTagespreis == 0;
+
+    // Ein Punkt mit mindestens einem bekannten Preis.
+    public bool HatWerte => EAutoPro100Km is not null || VerbrennerPro100Km is not null
+        || StrompreisKwh is not null || KraftstoffpreisL is not null;
 }
 
 // Ergebnis einer Berechnung: die Punkte einer Ansicht, die ausgelassenen Ladungen
