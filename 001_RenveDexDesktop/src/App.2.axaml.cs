@@ -18,6 +18,7 @@ using Avalonia.Styling;
 using Avalonia.Themes.Fluent;
 using System.Linq;
 using RenveDex.Core;
+using Path = Avalonia.Controls.Shapes.Path;
 
 namespace RenveDex.Desktop;
 
@@ -29,41 +30,6 @@ public partial class App : Application
     /// offset 16, so its 30px blur shows mainly below the card.
     /// </summary>
     private const string KartenSchatten = "inset 0 1 0 0 #FFFFFFFF, 0 1 2 0 #0F101828, 0 6 14 0 #12101828, 0 16 30 -14 #4D1A2942";
-
-    public override void Initialize()
-    {
-        LadeRessourcenUndStile();
-    }
-
-    public override void OnFrameworkInitializationCompleted()
-    {
-        if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
-        {
-            // ToList copies first because removing from DataValidators while enumerating it would
-            // throw. Where view models validate their own annotations, as CommunityToolkit.Mvvm's
-            // ObservableValidator does, keeping this plugin would report the same errors twice.
-            var entf = BindingPlugins.DataValidators.OfType<DataAnnotationsValidationPlugin>()
-                                                    .ToList();
-            foreach (var p in entf)
-                BindingPlugins.DataValidators.Remove(p);
-
-            // Settings are loaded once here, and the result decides which window starts.
-            var store  = new SettingsStore();
-            var laden  = store.Load();
-
-            // The same store instance goes to both windows, so they use one settings source. The
-            // factory lets the first-start window open mode selection with the value it passes in,
-            // instead of the one loaded here.
-            if (SpalteStart_V.NoetigVorStart(laden))
-                desktop.MainWindow = new ErststartWindow(
-                    store, laden,
-                    eigenerModus: datei => new ModusAuswahlWindow(store, datei));
-            else
-                desktop.MainWindow = new ModusAuswahlWindow(store, laden);
-        }
-
-        base.OnFrameworkInitializationCompleted();
-    }
 
     private void LadeRessourcenUndStile()
     {
@@ -622,4 +588,16 @@ public partial class App : Application
             pinsel.GradientStops.Add(new GradientStop(Color.FromUInt32(farbe), offset));
         return pinsel;
     }
+
+    // Factories of the deferred palette entries: navy headings, muted grey text, blue accent, and
+    // the white-to-blue-grey gradients of cards and forms.
+    private static object? ErzeugeNavy(IServiceProvider? _) => Pinsel(0xFF1A2942);
+
+    private static object? ErzeugeTextGedaempft(IServiceProvider? _) => Pinsel(0xFF6B7280);
+
+    private static object? ErzeugeAkzent(IServiceProvider? _) => Pinsel(0xFF2563EB);
+
+    private static object? ErzeugeKarteVerlauf(IServiceProvider? _) => Senkrecht((0, 0xFFFFFFFF), (1, 0xFFF6F8FC));
+
+    private static object? ErzeugeFormularHintergrund(IServiceProvider? _) => Senkrecht((0, 0xFFFFFFFF), (1, 0xFFEEF4FF));
 }

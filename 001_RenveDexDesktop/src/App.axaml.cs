@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using Avalonia;
 using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Data.Core.Plugins;
 using Avalonia.Markup.Xaml;
 using RenveDex.Core.Daten;
 using RenveDex.Core.Dienste;
@@ -19,6 +20,7 @@ public partial class App : Application
     public override void Initialize()
     {
         AvaloniaXamlLoader.Load(this);
+        LadeRessourcenUndStile();
     }
 
     /// <summary>
@@ -29,6 +31,14 @@ public partial class App : Application
     {
         if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
         {
+            // ToList copies first because removing from DataValidators while enumerating it would
+            // throw. Where view models validate their own annotations, as CommunityToolkit.Mvvm's
+            // ObservableValidator does, keeping this plugin would report the same errors twice.
+            var entf = BindingPlugins.DataValidators.OfType<DataAnnotationsValidationPlugin>()
+                                                    .ToList();
+            foreach (var p in entf)
+                BindingPlugins.DataValidators.Remove(p);
+
             var pfad = AppPfade.DatenbankDatei;
             var status = DatenbankDienst.Initialisieren(pfad);
             Log.Information("Datenbank bereit: {Pfad} ({Fahrzeuge} Fahrzeuge, {Ladungen} Ladungen)",
@@ -67,7 +77,7 @@ public partial class App : Application
         base.OnFrameworkInitializationCompleted();
     }
 
-    private static ChargeLogDbContext Kontext(string pfad) => ChargeLogDbContext.Oeffnen(pfad);
+    private static ChargeLogDbContext Kontext(string pfad) => ChargeLogDbContext.FuerDatei(pfad);
 
     private static void LogKopf()
     {

@@ -33,7 +33,7 @@ public sealed class UpdateDienst
             return UpdateStatus.NichtInstalliert;
         }
         _gefunden = await _manager.CheckForUpdatesAsync();
-        return _gefunden == null ? UpdateStatus.KeinUpdate : UpdateStatus.UpdateVerfuegbar;
+        return _gefunden == null ? UpdateStatus.Aktuell : UpdateStatus.Verfuegbar;
     }
 
     public async Task InstallierenUndNeustartenAsync()

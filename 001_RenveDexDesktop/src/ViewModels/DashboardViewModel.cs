@@ -122,6 +122,12 @@ public sealed partial class DashboardViewModel : ViewModelBase
     /// </summary>
     partial void OnFahrzeugChanged(FahrzeugKachel? value) => Laden();
 
+    /// <summary>Lädt Kacheln, Kennzahlen, Ersparnis, Monatsbalken und letzte Ladungen neu.</summary>
+    private void Laden()
+    {
+        // TODO(Dashboard-Issue): noch nicht geschrieben.
+    }
+
     /// <summary>Der Trend gegenüber dem Vormonat als Pfeil und Prozentzahl; ohne Wert leer.</summary>
     private static string Trend(int? prozent)
         => prozent is { } p

@@ -59,9 +59,9 @@ public sealed partial class EinstellungenViewModel : ViewModelBase
         _lade = lade;
         _update = update;
         _entwickler = entwicklerModus;
-        // Purchase is offered only when Lizenzabwicklung.Adresse is non-empty. LizenzKaufen checks
+        // Purchase is offered only when AppKonfiguration.KaufUrl is non-empty. LizenzKaufen checks
         // this again.
-        KaufMoeglich = Lizenzabwicklung.Adresse.Length > 0;
+        KaufMoeglich = AppKonfiguration.KaufUrl.Length > 0;
         _einstellungen = einstellungen;
         _sicherung = sicherung;
         _export = export;
@@ -416,7 +416,7 @@ public sealed partial class EinstellungenViewModel : ViewModelBase
     {
         if (KaufMoeglich)
         {
-            Process.Start(new ProcessStartInfo { FileName = Lizenzabwicklung.Adresse, UseShellExecute = true });
+            Process.Start(new ProcessStartInfo { FileName = AppKonfiguration.KaufUrl, UseShellExecute = true });
         }
     }
 

@@ -94,7 +94,7 @@ public sealed partial class LadeOrteViewModel : ListeFormularViewModel<LadeOrt>
             Longitude = lon is null ? null : (double)lon,
             Betreiber = Betreiber,
             TarifInfo = TarifInfo,
-            OrtTyp = OrtTyp?.Wert ?? Core.Modelle.OrtTyp.Sonstiges
+            OrtTyp = OrtTyp?.Wert ?? Core.Modelle.OrtTyp.Sonstig
         });
     }
 

@@ -70,7 +70,7 @@ public sealed partial class LadeTypenViewModel : ListeFormularViewModel<LadeTyp>
             Kuerzel = Kuerzel,
             Bezeichnung = Bezeichnung,
             MaxLeistungKw = kw,
-            Stromtyp = Stromtyp?.Wert ?? Core.Modelle.Stromtyp.Gleichstrom
+            Stromtyp = Stromtyp?.Wert ?? Core.Modelle.Stromtyp.DC
         });
     }
 

@@ -182,7 +182,7 @@ public sealed partial class LadungenViewModel : ListeFormularViewModel<LadungZei
             FilterBis is { } bis ? DateOnly.FromDateTime(bis) : null,
             FilterTyp?.Wert,
             FilterOrt?.Wert,
-            FilterSortierung?.Wert ?? LadungSortierung.Datum));
+            FilterSortierung?.Wert ?? LadungSortierung.DatumAbsteigend));
     }
 
     protected override void NachAktualisieren()
@@ -372,7 +372,7 @@ public sealed partial class LadungenViewModel : ListeFormularViewModel<LadungZei
         {
             // The first row under date sorting is taken as the vehicle's most recent charge. Its
             // type and location preset the new form.
-            var letzteListe = _lade.Liste(new LadungFilter(FormFahrzeug.Wert, null, null, null, null, LadungSortierung.Datum)).FirstOrDefault();
+            var letzteListe = _lade.Liste(new LadungFilter(FormFahrzeug.Wert, null, null, null, null, LadungSortierung.DatumAbsteigend)).FirstOrDefault();
             if (letzteListe is not null)
             {
                 letzte = _lade.Laden(letzteListe.Id);

@@ -274,21 +274,21 @@ public sealed partial class StatistikViewModel : ViewModelBase
         PreisArt = ansicht switch
         {
             Ansicht.Jahr => DiagrammArt.Balken,
-            Ansicht.Typbezogen => DiagrammArt.Treppe,
+            Ansicht.Ladung => DiagrammArt.Treppe,
             _ => DiagrammArt.Linie,
         };
         HatPreise = e.Punkte.Any(p => p.HatWerte);
         // An empty moving average gets its own text. Otherwise, the skipped-charge note appears
         // only when data exists and at least one charge was left out.
         PreisHinweis = !HatPreise
-            ? Texte.Get(ansicht == Ansicht.GleitendesMittel ? "Preis_GleitendLeer" : "Preis_Leer")
+            ? Texte.Get(ansicht == Ansicht.Gleitend ? "Preis_GleitendLeer" : "Preis_Leer")
             : e.AusgelasseneLadungen > 0
                 ? string.Format(kultur, Texte.Get("Preis_Ausgelassen"), e.AusgelasseneLadungen)
                 : "";
 
         // Typbezogen und gleitendes Mittel liegen auf einer Zeitachse; die übrigen
         // Ansichten reihen ihre Punkte in gleichen Abständen.
-        var zeitachse = ansicht is Ansicht.Typbezogen or Ansicht.GleitendesMittel;
+        var zeitachse = ansicht is Ansicht.Ladung or Ansicht.Gleitend;
         var min = e.Punkte.Count > 0 ? e.Punkte.Min(x => x.Bis.DayNumber) : 0;
         var max = e.Punkte.Count > 0 ? e.Punkte.Max(x => x.Bis.DayNumber) : 0;
         // Labels only every n-th point, so at most about twelve evenly spaced labels appear. For
@@ -341,9 +341,9 @@ public sealed partial class StatistikViewModel : ViewModelBase
 
         string PreisEintrag(PreisPunkt x) => ansicht switch
         {
-            Ansicht.Zeitraum => Texte.Get($"Monat_{x.Von.Month}") + " " + x.Von.Year.ToString(),
+            Ansicht.Monat => Texte.Get($"Monat_{x.Von.Month}") + " " + x.Von.Year.ToString(),
             Ansicht.Jahr => x.Von.Year.ToString(kultur),
-            Ansicht.Typbezogen => x.Von.ToString("dd.MM.yyyy", kultur) + (x.TypKuerzel is { } t ? " · " + t : ""),
+            Ansicht.Ladung => x.Von.ToString("dd.MM.yyyy", kultur) + (x.TypKuerzel is { } t ? " · " + t : ""),
             _ => x.Von.ToString("dd.MM.yyyy", kultur) + " – " + x.Bis.ToString("dd.MM.yyyy", kultur),
         };
 
@@ -375,11 +375,11 @@ public sealed partial class StatistikViewModel : ViewModelBase
             var nurStandard = x.HatWerte && x.NurStandardpreis;
             // Colour lookup ignores case. A point whose type abbreviation is missing or unknown
             // falls through to the uncoloured point below.
-            if (ansicht == Ansicht.Typbezogen && x.TypKuerzel is { } kuerzel && TypFarben.TryGetValue(kuerzel, out var farbe))
+            if (ansicht == Ansicht.Ladung && x.TypKuerzel is { } kuerzel && TypFarben.TryGetValue(kuerzel, out var farbe))
                 return new DiagrammPunkt(y, eAuto, verbrenner, lbl, tipp, nurStandard, farbe);
             var beschriftung = ansicht == Ansicht.Jahr
                 ? x.ErsparnisPro100Km is { } ers ? "−" + Format.Euro(ers, kultur) : "" : "";
-            return new DiagrammPunkt(y, eAuto, verbrenner, lbl, tipp, nurStandard, beschriftung: beschriftung);
+            return new DiagrammPunkt(y, eAuto, verbrenner, lbl, tipp, nurStandard, Oben: beschriftung);
         }).ToList();
 
         RohPunkte = e.Punkte.Select((x, i) =>
