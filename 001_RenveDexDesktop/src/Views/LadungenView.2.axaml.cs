@@ -2,6 +2,7 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.Templates;
 using Avalonia.Data;
+using Avalonia.Input;
 using Avalonia.Layout;
 using Avalonia.Media;
 using Avalonia.Media.Immutable;
@@ -61,7 +62,7 @@ public partial class LadungenView : UserControl
         Uebersetze(titel, TextBlock.TextProperty, "Nav_Ladungen");
 
         var hinweisText = new TextBlock();
-        Binde(hinweisText, TextBlock.TextProperty, "HinweisText");
+        Binde(hinweisText, TextBlock.TextProperty, "TestphaseText");
 
         var hinweis = new Border
         {
@@ -70,7 +71,7 @@ public partial class LadungenView : UserControl
             Child = hinweisText,
         };
         hinweis.Classes.Add("hinweis");
-        Binde(hinweis, Visual.IsVisibleProperty, "HatHinweis");
+        Binde(hinweis, Visual.IsVisibleProperty, "HatTestphaseText");
 
         var kopf = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 24 };
         Grid.SetRow(kopf, 0);
@@ -103,13 +104,13 @@ public partial class LadungenView : UserControl
         var bis = Datum("FilterBis");
         bis.Width = 140;
 
-        var typ = Auswahl("TypFilterOptionen", "FilterTyp");
+        var typ = Auswahl("FilterTypen", "FilterTyp");
         typ.MinWidth = 100;
 
-        var ort = Auswahl("OrtFilterOptionen", "FilterOrt");
+        var ort = Auswahl("FilterOrte", "FilterOrt");
         ort.MinWidth = 180;
 
-        var sortierung = Auswahl("Sortierungen", "Sortierung");
+        var sortierung = Auswahl("Sortierungen", "FilterSortierung");
         sortierung.MinWidth = 200;
 
         var zuruecksetzen = Schaltflaeche("Aktion_FilterZuruecksetzen", "FilterZuruecksetzenCommand");
@@ -145,13 +146,13 @@ public partial class LadungenView : UserControl
         var neu = Schaltflaeche("Aktion_Neu", "NeuCommand");
         neu.Classes.Add("accent");
         // Enablement is bound to a separate flag, apart from the command.
-        Binde(neu, InputElement.IsEnabledProperty, "KannNeu");
+        Binde(neu, InputElement.IsEnabledProperty, "NeuMoeglich");
 
         var bearbeiten = Schaltflaeche("Aktion_Bearbeiten", "BearbeitenCommand");
         // Edit and delete both need a selected session.
         Binde(bearbeiten, InputElement.IsEnabledProperty, "HatAuswahl");
 
-        var loeschen = Schaltflaeche("Aktion_Loeschen", "LoeschenCommand");
+        var loeschen = Schaltflaeche("Aktion_Loeschen", "LoeschenAnfragenCommand");
         Binde(loeschen, InputElement.IsEnabledProperty, "HatAuswahl");
 
         var leiste = new StackPanel
@@ -225,9 +226,9 @@ public partial class LadungenView : UserControl
             ItemTemplate = new FuncDataTemplate<LadungZeile>((_, _) => ZeileAufbauen()),
         };
         tabelle.Classes.Add("tabelle");
-        Binde(tabelle, ItemsControl.ItemsSourceProperty, "Ladungen");
+        Binde(tabelle, ItemsControl.ItemsSourceProperty, "Eintraege");
         // Two-way selection lets the view model read and clear the selected session.
-        Binde(tabelle, ListBox.SelectedItemProperty, "AusgewaehlteLadung");
+        Binde(tabelle, ListBox.SelectedItemProperty, "Auswahl");
 
         // DockPanel sizes children in the order they are added, and the last child fills the
         // remaining space. So the header must come before the empty hint, both docked to the top,
@@ -251,13 +252,13 @@ public partial class LadungenView : UserControl
 
         var leiste = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 12 };
         leiste.Children.Add(frage);
-        leiste.Children.Add(Schaltflaeche("Aktion_JaLoeschen", "LoeschenBestaetigenCommand"));
+        leiste.Children.Add(Schaltflaeche("Aktion_JaLoeschen", "LoeschenBestaetigtCommand"));
         leiste.Children.Add(Schaltflaeche("Aktion_Nein", "LoeschenAbbrechenCommand"));
 
         var abfrage = new Border { Child = leiste };
         Grid.SetRow(abfrage, 4);
         abfrage.Classes.Add("abfrage");
-        Binde(abfrage, Visual.IsVisibleProperty, "LoeschAbfrageOffen");
+        Binde(abfrage, Visual.IsVisibleProperty, "LoeschAbfrageSichtbar");
         return abfrage;
     }
 
@@ -269,7 +270,7 @@ public partial class LadungenView : UserControl
         // These classes switch on and off with the bound flags, so the style of one message line
         // changes between error and warning.
         meldung.BindClass("fehler", new Binding("MeldungIstFehler"), null);
-        meldung.BindClass("warnung", new Binding("MeldungIstWarnung"), null);
+        meldung.BindClass("warnung", new Binding("WarnungOffen"), null);
         Binde(meldung, TextBlock.TextProperty, "Meldung");
         Binde(meldung, Visual.IsVisibleProperty, "HatMeldung");
         return meldung;
@@ -293,29 +294,29 @@ public partial class LadungenView : UserControl
         fahrzeug.HorizontalAlignment = HorizontalAlignment.Stretch;
         inhalt.Children.Add(fahrzeug);
 
-        var datum = Datum("FormDatum");
+        var datum = Datum("Datum");
         datum.HorizontalAlignment = HorizontalAlignment.Stretch;
-        var startzeit = Eingabe("FormStartzeit");
+        var startzeit = Eingabe("Startzeit");
         // The placeholders show the expected hours:minutes time format.
-        startzeit.PlaceholderText = "18:30";
-        var endzeit = Eingabe("FormEndzeit");
-        endzeit.PlaceholderText = "20:15";
+        startzeit.Watermark = "18:30";
+        var endzeit = Eingabe("Endzeit");
+        endzeit.Watermark = "20:15";
         var zeiten = new Grid { ColumnDefinitions = new ColumnDefinitions("*,8,*,8,*") };
         zeiten.Children.Add(Formfeld(0, "Ladung_Datum", datum));
         zeiten.Children.Add(Formfeld(2, "Ladung_Startzeit", startzeit));
         zeiten.Children.Add(Formfeld(4, "Ladung_Endzeit", endzeit));
         inhalt.Children.Add(zeiten);
 
-        var typ = Auswahl("Typen", "FormTyp");
+        var typ = Auswahl("FormTypen", "FormTyp");
         typ.HorizontalAlignment = HorizontalAlignment.Stretch;
-        var ort = Auswahl("Orte", "FormOrt");
+        var ort = Auswahl("FormOrte", "FormOrt");
         ort.HorizontalAlignment = HorizontalAlignment.Stretch;
         var typUndOrt = new Grid { ColumnDefinitions = new ColumnDefinitions("*,8,*") };
         typUndOrt.Children.Add(Formfeld(0, "Ladung_Typ", typ));
         typUndOrt.Children.Add(Formfeld(2, "Ladung_Ort", ort));
         inhalt.Children.Add(typUndOrt);
 
-        var neuerOrtEingabe = Eingabe("FormNeuerOrt");
+        var neuerOrtEingabe = Eingabe("NeuerOrt");
         // The text box limits input to 100 characters for a new place name.
         neuerOrtEingabe.MaxLength = 100;
         var neuerOrt = new StackPanel();
@@ -324,15 +325,15 @@ public partial class LadungenView : UserControl
         neuerOrt.Children.Add(neuerOrtEingabe);
         inhalt.Children.Add(neuerOrt);
 
-        var kosten = Eingabe("FormKosten");
-        Uebersetze(kosten, TextBox.PlaceholderTextProperty, "Ladung_KostenHinweis");
+        var kosten = Eingabe("Kosten");
+        Uebersetze(kosten, TextBox.WatermarkProperty, "Ladung_KostenHinweis");
         var betraege = new Grid { ColumnDefinitions = new ColumnDefinitions("*,8,*,8,*") };
-        betraege.Children.Add(Formfeld(0, "Ladung_Energie", Eingabe("FormKwh")));
-        betraege.Children.Add(Formfeld(2, "Ladung_Preis", Eingabe("FormPreis")));
+        betraege.Children.Add(Formfeld(0, "Ladung_Energie", Eingabe("Energie")));
+        betraege.Children.Add(Formfeld(2, "Ladung_Preis", Eingabe("Preis")));
         betraege.Children.Add(Formfeld(4, "Ladung_Kosten", kosten));
         inhalt.Children.Add(betraege);
 
-        var tarif = Auswahl("Tarife", "GewaehlterTarif");
+        var tarif = Auswahl("Tarife", "TarifAuswahl");
         // The placeholder shows until a tariff is picked.
         Uebersetze(tarif, ComboBox.PlaceholderTextProperty, "Ladung_TarifUebernehmen");
         Binde(tarif, Visual.IsVisibleProperty, "HatTarife");
@@ -351,10 +352,10 @@ public partial class LadungenView : UserControl
         Binde(tarifHinweis, Visual.IsVisibleProperty, "HatTarifHinweis");
         inhalt.Children.Add(tarifHinweis);
 
-        var kmGefahren = Eingabe("FormKmGefahren");
-        Uebersetze(kmGefahren, TextBox.PlaceholderTextProperty, "Ladung_KmGefahrenHinweis");
+        var kmGefahren = Eingabe("KmGefahren");
+        Uebersetze(kmGefahren, TextBox.WatermarkProperty, "Ladung_KmGefahrenHinweis");
         var kilometer = new Grid { ColumnDefinitions = new ColumnDefinitions("*,8,*") };
-        kilometer.Children.Add(Formfeld(0, "Ladung_KmStand", Eingabe("FormKmStand")));
+        kilometer.Children.Add(Formfeld(0, "Ladung_KmStand", Eingabe("KmStand")));
         kilometer.Children.Add(Formfeld(2, "Ladung_KmGefahren", kmGefahren));
         inhalt.Children.Add(kilometer);
 
@@ -364,18 +365,18 @@ public partial class LadungenView : UserControl
             Opacity = 0.7,
             Margin = new Thickness(0, 4, 0, 0),
         };
-        Binde(verbrauch, TextBlock.TextProperty, "VerbrauchText");
+        Binde(verbrauch, TextBlock.TextProperty, "VorgaengerText");
         inhalt.Children.Add(verbrauch);
 
         var ladestand = new Grid { ColumnDefinitions = new ColumnDefinitions("*,8,*") };
-        ladestand.Children.Add(Formfeld(0, "Ladung_SocStart", Eingabe("FormSocStart")));
-        ladestand.Children.Add(Formfeld(2, "Ladung_SocEnde", Eingabe("FormSocEnde")));
+        ladestand.Children.Add(Formfeld(0, "Ladung_SocStart", Eingabe("SocStart")));
+        ladestand.Children.Add(Formfeld(2, "Ladung_SocEnde", Eingabe("SocEnde")));
         inhalt.Children.Add(ladestand);
 
         inhalt.Children.Add(Beschriftung("Ladung_Kraftstoffpreis"));
-        var kraftstoffpreis = Eingabe("FormKraftstoffpreis");
+        var kraftstoffpreis = Eingabe("Kraftstoffpreis");
         // The example price uses a decimal comma.
-        kraftstoffpreis.PlaceholderText = "1,99";
+        kraftstoffpreis.Watermark = "1,99";
         inhalt.Children.Add(kraftstoffpreis);
 
         var kraftstoffHinweis = new TextBlock
@@ -388,7 +389,7 @@ public partial class LadungenView : UserControl
         inhalt.Children.Add(kraftstoffHinweis);
 
         inhalt.Children.Add(Beschriftung("Ladung_Notizen"));
-        var notizen = Eingabe("FormNotizen");
+        var notizen = Eingabe("Notizen");
         notizen.AcceptsReturn = true;
         notizen.TextWrapping = TextWrapping.Wrap;
         notizen.Height = 70;
@@ -401,7 +402,7 @@ public partial class LadungenView : UserControl
         var trotzdem = Schaltflaeche("Aktion_TrotzdemSpeichern", "TrotzdemSpeichernCommand");
         // This appears only while the message is a warning, so a save can go ahead despite the
         // warning.
-        Binde(trotzdem, Visual.IsVisibleProperty, "MeldungIstWarnung");
+        Binde(trotzdem, Visual.IsVisibleProperty, "WarnungOffen");
         var knoepfe = new StackPanel
         {
             Orientation = Orientation.Horizontal,
@@ -426,7 +427,7 @@ public partial class LadungenView : UserControl
         Grid.SetRow(formular, 2);
         Grid.SetRowSpan(formular, 4);
         formular.Classes.Add("formular");
-        Binde(formular, Visual.IsVisibleProperty, "FormularOffen");
+        Binde(formular, Visual.IsVisibleProperty, "FormularSichtbar");
         return formular;
     }
 

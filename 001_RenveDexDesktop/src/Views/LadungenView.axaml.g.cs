@@ -6,33 +6,33 @@ namespace RenveDex.Desktop.Views {
 
     public partial class LadungenView : UserControl
     {
-        private static Control ErstelleLadungZeile()
+        private static Control ZeileAufbauen()
         {
             var grid = new Grid
             {
                 ColumnDefinitions = new ColumnDefinitions("90,95,45,*,75,70,75,80,60,80,*")
             };
 
-            grid.Children.Add(ErstelleSpalte(0, "DatumAnzeige", "{0:dd.MM.yyyy}", false));
-            grid.Children.Add(ErstelleSpalte(1, "ZeitAnzeige", null, false));
+            grid.Children.Add(ErstelleSpalte(0, "Datum", "{0:dd.MM.yyyy}", false));
+            grid.Children.Add(ErstelleSpalte(1, "ZeitText", null, false));
 
-            var bahnhoefe = ErstelleSpalte(2, "BahnhoefeAnzeige", null, false);
+            var bahnhoefe = ErstelleSpalte(2, "TypKuerzel", null, false);
             bahnhoefe.FontWeight = FontWeight.SemiBold;
             grid.Children.Add(bahnhoefe);
 
-            var station = ErstelleSpalte(3, "StationAnzeige", null, false);
+            var station = ErstelleSpalte(3, "OrtName", null, false);
             station.TextTrimming = TextTrimming.CharacterEllipsis;
             grid.Children.Add(station);
 
-            grid.Children.Add(ErstelleSpalte(4, "KmAnzeige", "{0:N2}", true));
-            grid.Children.Add(ErstelleSpalte(5, "EnergieAnzeige", "{0:N3}", true));
-            grid.Children.Add(ErstelleSpalte(6, "KostenEurAnzeige", "{0:N2} €", true));
-            grid.Children.Add(ErstelleSpalte(7, "SocStart", "{0:N0}", true));
-            grid.Children.Add(ErstelleSpalte(8, "SocStop", "{0:N0}", true));
-            grid.Children.Add(ErstelleSpalte(9, "Vorzeichen", null, true));
+            grid.Children.Add(ErstelleSpalte(4, "EnergieKwh", "{0:N2}", true));
+            grid.Children.Add(ErstelleSpalte(5, "PreisKwh", "{0:N3}", true));
+            grid.Children.Add(ErstelleSpalte(6, "Gesamtkosten", "{0:N2} €", true));
+            grid.Children.Add(ErstelleSpalte(7, "KmStand", "{0:N0}", true));
+            grid.Children.Add(ErstelleSpalte(8, "KmGefahren", "{0:N0}", true));
+            grid.Children.Add(ErstelleSpalte(9, "SocText", null, true));
 
-            var notiz = ErstelleSpalte(10, "Notiz", null, false);
-            notiz.Bind(ToolTip.TipProperty, new Binding("Notiz"));
+            var notiz = ErstelleSpalte(10, "NotizKurz", null, false);
+            notiz.Bind(ToolTip.TipProperty, new Binding("Notizen"));
             notiz.Margin = new Thickness(12, 0, 0, 0);
             notiz.TextTrimming = TextTrimming.CharacterEllipsis;
             notiz.Opacity = 0.8;
