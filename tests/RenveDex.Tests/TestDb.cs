@@ -5,11 +5,15 @@ global using RenveDex.Core.Fachlogik;
 global using RenveDex.Core.Modelle;
 global using static RenveDex.Tests.TestDb;
 global using System.Globalization;
+using Avalonia;
+using Avalonia.Headless;
 using Microsoft.Data.Sqlite;
 using RenveDex.Core.Ressourcen;
 
 // Texte.Kultur and the SQLite pools are process-wide, so tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+// [AvaloniaFact] tests run in the program's App without a screen.
+[assembly: AvaloniaTestApplication(typeof(RenveDex.Tests.TestDb))]
 
 namespace RenveDex.Tests;
 
@@ -19,7 +23,12 @@ public sealed class TestDb : IDisposable
     public string Ordner { get; } = Directory.CreateTempSubdirectory("renvedex-test-").FullName;
     public string Pfad => Path.Combine(Ordner, "chargelog.db");
 
-    public TestDb() => DatenbankDienst.Initialisieren(Pfad);
+    public TestDb() => Status = DatenbankDienst.Initialisieren(Pfad);
+
+    public DatenbankStatus Status { get; }
+
+    public static AppBuilder BuildAvaloniaApp() =>
+        AppBuilder.Configure<RenveDex.Desktop.App>().UseHeadless(new AvaloniaHeadlessPlatformOptions());
 
     public ChargeLogDbContext Kontext() => ChargeLogDbContext.FuerDatei(Pfad);
 

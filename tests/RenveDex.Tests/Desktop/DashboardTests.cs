@@ -11,7 +11,7 @@ public class DashboardTests
     [AvaloniaFact]
     public void Zeigt_Kennzahlen_und_Monate_des_Fahrzeugs_und_laedt_beim_Zeitraumwechsel_neu()
     {
-        using var t = new TestUmgebung();
+        using var t = new TestDb();
         using (var db = t.Kontext())
         {
             var f = new Fahrzeug { Kennzeichen = "B-EV 1", Marke = "Tesla", Modell = "Model 3" };

@@ -9,7 +9,7 @@ public class FahrzeugeTests
     [Fact]
     public void Neues_Fahrzeug_wird_gespeichert_und_doppeltes_Kennzeichen_abgelehnt()
     {
-        using var t = new TestUmgebung();
+        using var t = new TestDb();
         var vm = new FahrzeugeViewModel(new FahrzeugDienst(t.Kontext));
 
         void Anlegen(string kennzeichen)

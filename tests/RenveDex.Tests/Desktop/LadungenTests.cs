@@ -9,7 +9,7 @@ public class LadungenTests
     [Fact]
     public void Ladung_aus_dem_Formular_wird_mit_Kosten_gespeichert_Warnung_braucht_Trotzdem_speichern()
     {
-        using var t = new TestUmgebung();
+        using var t = new TestDb();
         using (var db = t.Kontext())
         {
             db.Fahrzeuge.Add(new Fahrzeug { Kennzeichen = "B-EV 1", Marke = "VW", Modell = "ID.3", AkkuKapazitaetKwh = 58 });

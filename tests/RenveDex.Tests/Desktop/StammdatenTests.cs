@@ -9,7 +9,7 @@ public class StammdatenTests
     [Fact]
     public void Ladeort_speichern_laedt_Tarif_Orte_neu_und_Koordinate_im_falschen_Format_wird_abgewiesen()
     {
-        using var t = new TestUmgebung();
+        using var t = new TestDb();
         var vm = new StammdatenViewModel(new StammdatenDienst(t.Kontext));
         var orte = vm.LadeOrte;
 
@@ -34,7 +34,7 @@ public class StammdatenTests
     [Fact]
     public void Ladetyp_speichern_und_doppeltes_Kuerzel_wird_abgewiesen()
     {
-        using var t = new TestUmgebung();
+        using var t = new TestDb();
         var typen = new StammdatenViewModel(new StammdatenDienst(t.Kontext)).LadeTypen;
 
         typen.NeuCommand.Execute(null);
@@ -58,7 +58,7 @@ public class StammdatenTests
     [Fact]
     public void Tarif_speichern_und_Ende_vor_Beginn_wird_abgewiesen()
     {
-        using var t = new TestUmgebung();
+        using var t = new TestDb();
         var vm = new StammdatenViewModel(new StammdatenDienst(t.Kontext));
         vm.LadeOrte.NeuCommand.Execute(null);
         vm.LadeOrte.Bezeichnung = "Garage";
