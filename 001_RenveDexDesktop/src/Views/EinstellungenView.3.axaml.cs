@@ -9,17 +9,15 @@ namespace RenveDex.Desktop.Views;
 
 public partial class EinstellungenView : UserControl
 {
-    public EinstellungenView() => InitializeComponent();
-
     /// <summary>
-    /// Bindings resolve by property name at runtime, so any row object exposing Name, Datum,
+    /// Bindings resolve by property name at runtime, so any row object exposing Name, Zeit,
     /// Groesse and Pfad fills the columns; a missing property leaves its cell empty.
     /// </summary>
     public static FuncDataTemplate<object> ZeilenVorlage { get; } = new((_, _) =>
     {
         // Fixed widths keep the first three columns aligned across rows; only the path column
         // stretches.
-        var grid = new Grid { ColumnDefinitions = new ColumnDefinitions("140,100,90,*") };
+        var grid = new Grid { ColumnDefinitions = new ColumnDefinitions("400,130,80,*") };
 
         var name = new TextBlock();
         Grid.SetColumn(name, 0);
@@ -28,7 +26,7 @@ public partial class EinstellungenView : UserControl
 
         var datum = new TextBlock { Opacity = 0.7 };
         Grid.SetColumn(datum, 1);
-        datum.Bind(TextBlock.TextProperty, new Binding("Datum"));
+        datum.Bind(TextBlock.TextProperty, new Binding("Zeit"));
         grid.Children.Add(datum);
 
         var groesse = new TextBlock { Opacity = 0.7 };
