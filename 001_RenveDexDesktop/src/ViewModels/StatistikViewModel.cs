@@ -112,8 +112,13 @@ public sealed partial class StatistikViewModel : ViewModelBase
                 jahr = heute.Year;
                 daten = _dienst.Laden(Fahrzeug.Wert, jahr, heute.Year, _e);
             }
-            Jahre.Clear();
-            foreach (var j in daten.VerfuegbareJahre) Jahre.Add(j);
+            // Refilled only when the years differ: clearing empties the year box, and while the
+            // box itself writes Jahr it takes no change back.
+            if (!Jahre.SequenceEqual(daten.VerfuegbareJahre))
+            {
+                Jahre.Clear();
+                foreach (var j in daten.VerfuegbareJahre) Jahre.Add(j);
+            }
             // This assignment re-enters Laden through OnJahrChanged. The _laedt guard stops that
             // call, so the years and data loaded here stay in place.
             Jahr = jahr;

@@ -1,5 +1,3 @@
-using RenveDex.Core.Models;
-using RenveDex.Core.Services;
 using RenveDex.Desktop.ViewModels;
 using Avalonia;
 using Avalonia.Controls;
@@ -17,19 +15,14 @@ public partial class StatistikView : UserControl
     /// </summary>
     private static readonly string[] WertSpalten =
     {
-        "Wert1",
-        "Wert2",
-        "Wert3",
-        "Wert4",
-        "Wert5",
-        "Wert6",
-        "Wert7"
+        "Ladungen",
+        "Kwh",
+        "Kosten",
+        "EurProKwh",
+        "Km",
+        "Verbrauch",
+        "EurPro100"
     };
-
-    public StatistikView()
-    {
-        InitializeComponent();
-    }
 
     public static FuncDataTemplate<KennzahlZeile> KennzahlZeilenVorlage { get; } =
         new FuncDataTemplate<KennzahlZeile>((_, _) => ErstelleKennzahlZeile());
@@ -41,8 +34,8 @@ public partial class StatistikView : UserControl
         {
             ColumnDefinitions = new ColumnDefinitions("120,*,*,*,*,*,*,*")
         };
-        // Sets class "summe" while IstSumme is true, so styles can mark total rows.
-        grid.BindClass("summe", new Binding("IstSumme"), null);
+        // Sets class "summe" while Summe is true, so styles can mark total rows.
+        grid.BindClass("summe", new Binding("Summe"), null);
 
         var bezeichnung = new TextBlock();
         Grid.SetColumn(bezeichnung, 0);

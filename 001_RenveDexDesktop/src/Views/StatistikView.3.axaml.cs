@@ -13,19 +13,17 @@ public partial class StatistikView : UserControl
     /// </summary>
     private static readonly string[] ZeilenWerte =
     {
-        "Anzahl",
+        "Ladungen",
         "Kwh",
         "Kosten",
-        "PreisProKwh",
-        "Kilometer",
+        "EurProKwh",
+        "Km",
         "Verbrauch",
-        "KostenPro100Km"
+        "EurPro100"
     };
 
-    public StatistikView()
-    {
-        InitializeComponent();
-    }
+    /// <summary>The value cells of a row without label, for the fleet table.</summary>
+    public static FuncDataTemplate<KennzahlZeile> WerteVorlage { get; } = new((_, _) => BuildStatistikZeile());
 
     private static Control BuildStatistikZeile()
     {
@@ -40,8 +38,8 @@ public partial class StatistikView : UserControl
             spalten.Add(new ColumnDefinition(new GridLength(1, GridUnitType.Star)));
         grid.ColumnDefinitions = spalten;
 
-        // Rows whose IsSumme is true get the summe class, which marks the highlighted total row.
-        grid.BindClass("summe", new Binding("IsSumme"), null!);
+        // Rows whose Summe is true get the summe class, which marks the highlighted total row.
+        grid.BindClass("summe", new Binding("Summe"), null!);
 
         for (var i = 0; i < ZeilenWerte.Length; i++)
         {
@@ -53,10 +51,5 @@ public partial class StatistikView : UserControl
         }
 
         return grid;
-    }
-
-    private static IDataTemplate CreateMonatsBalkenTemplate()
-    {
-        return new FuncDataTemplate<MonatsBalken>((_, _) => BuildMonatsBalken());
     }
 }

@@ -6,6 +6,8 @@ using Avalonia.Controls.Templates;
 using Avalonia.Data;
 using Avalonia.Layout;
 using Avalonia.Media;
+using RenveDex.Desktop.ViewModels;
+using Path = Avalonia.Controls.Shapes.Path;
 
 namespace RenveDex.Desktop.Views;
 
@@ -15,25 +17,25 @@ namespace RenveDex.Desktop.Views;
 public partial class StatistikView : UserControl
 {
     /// <summary>
-    /// Builds a new card per item; bindings resolve against each card's StatistikKarte data
+    /// Builds a new card per item; bindings resolve against each card's KpiKarte data
     /// context.
     /// </summary>
-    private static readonly FuncDataTemplate<StatistikKarte> KartenVorlage =
+    public static readonly FuncDataTemplate<KpiKarte> KartenVorlage =
         new((_, _) => ErstelleKarte());
 
     /// <summary>
     /// Twelve equal-width cells; the thirteenth item starts a new row.
     /// </summary>
-    private static readonly FuncTemplate<Panel?> ErstesRasterPanel =
+    public static readonly FuncTemplate<Panel?> ErstesRasterPanel =
         new(() => new UniformGrid { Columns = 12 });
 
-    private static readonly FuncTemplate<Panel?> ZweitesRasterPanel =
+    public static readonly FuncTemplate<Panel?> ZweitesRasterPanel =
         new(() => new UniformGrid { Columns = 12 });
 
-    private static readonly FuncTemplate<Panel?> ZeilenPanel =
+    public static readonly FuncTemplate<Panel?> ZeilenPanel =
         new(() => new StackPanel { Orientation = Orientation.Horizontal });
 
-    private static readonly FuncTemplate<Panel?> EngesZeilenPanel =
+    public static readonly FuncTemplate<Panel?> EngesZeilenPanel =
         new(() => new StackPanel { Orientation = Orientation.Horizontal, Spacing = 4 });
 
     private static Control ErstelleKarte()
@@ -52,8 +54,8 @@ public partial class StatistikView : UserControl
 
         var symbol = new Path { StrokeThickness = 2.2 };
         symbol.Classes.Add("symbol");
-        symbol.Bind(Shape.StrokeProperty, new Binding("Farbe"));
-        symbol.Bind(Path.DataProperty, new Binding("Symbol"));
+        symbol.Bind(Shape.StrokeProperty, new Binding("SymbolFarbe"));
+        symbol.Bind(Path.DataProperty, new Binding("Icon"));
 
         // The 24 by 24 canvas sets the coordinate space for the Symbol geometry, and the 18 by 18
         // Viewbox scales it by 0.75, so path data should lie within 0 to 24.
@@ -69,7 +71,7 @@ public partial class StatistikView : UserControl
         Grid.SetColumn(chip, 1);
         chip.Classes.Add("chip");
         chip.Classes.Add("klein");
-        chip.Bind(Border.BackgroundProperty, new Binding("Farbe"));
+        chip.Bind(Border.BackgroundProperty, new Binding("ChipHintergrund"));
 
         var kopf = new Grid { ColumnDefinitions = new ColumnDefinitions("*,Auto") };
         kopf.Children.Add(titel);
@@ -81,7 +83,7 @@ public partial class StatistikView : UserControl
 
         var beschriftung = new TextBlock { TextWrapping = TextWrapping.Wrap };
         beschriftung.Classes.Add("klein");
-        beschriftung.Bind(TextBlock.TextProperty, new Binding("Beschriftung"));
+        beschriftung.Bind(TextBlock.TextProperty, new Binding("Unter"));
 
         var inhalt = new StackPanel { Spacing = 6 };
         inhalt.Children.Add(kopf);
