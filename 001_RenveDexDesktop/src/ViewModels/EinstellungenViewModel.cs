@@ -535,13 +535,25 @@ public sealed partial class EinstellungenViewModel : ViewModelBase
             return;
         }
 
-        // Vorher sichern: Importieren ist schreibend, dein bisheriger Zustand bleibt als Datei
-        // zurückholbar.
-        _sicherung.Erstellen("vor-import", DateTime.Now);
-        // Reloaded so the pre-import backup shows in the list right away.
-        SicherungenLaden();
+        Ergebnis ergebnis;
+        ImportBericht? bericht;
+        try
+        {
+            // Vorher sichern: Importieren ist schreibend, dein bisheriger Zustand bleibt als Datei
+            // zurückholbar.
+            _sicherung.Erstellen("vor-import", DateTime.Now);
+            // Reloaded so the pre-import backup shows in the list right away.
+            SicherungenLaden();
 
-        var (ergebnis, bericht) = _import.Importieren(ImportDatei.Lesen(json));
+            (ergebnis, bericht) = _import.Importieren(ImportDatei.Lesen(json));
+        }
+        catch (Exception ex)
+        {
+            // A failed backup or a file the import cannot process is shown, not thrown.
+            Log.Error(ex, "Import fehlgeschlagen");
+            Zeige(MeldungImport, string.Format(Texte.Kultur, Texte.Get("Fehler_Datei"), ex.Message), true);
+            return;
+        }
         // A missing report is treated like a rejection.
         if (!ergebnis.Ok || bericht is null)
         {

@@ -115,6 +115,13 @@ public sealed class EinstellungenTests : IDisposable
         Assert.Contains(vm.Sicherungen, s => s.Name.Contains("vor-import"));
         using var db = _t.Kontext();
         Assert.Equal(30.5m, db.LadeVorgaenge.Single(l => l.Fahrzeug!.Kennzeichen == "B-IM 2").EnergieKwh);
+
+        // The backup before the import fails (its folder is now a file): shown on the card, not thrown.
+        var sich = Path.Combine(_ordner, "sich");
+        Directory.Delete(sich, true);
+        File.WriteAllText(sich, "");
+        await vm.ImportierenCommand.ExecuteAsync(null);
+        Assert.True(vm.MeldungImport.IstFehler);
     }
 
     [Fact]
