@@ -171,8 +171,9 @@ public sealed class ImportDienst
         var schonImportiert = schonIds.Select(x => (x.FahrzeugId, x.ImportWebId!.Value)).ToHashSet();
         // Charges whose vehicle is not in the file's vehicle list are dropped and counted below
         // together with already imported ones. New vehicles already have database ids from the
-        // earlier save, so the key matches stored rows.
-        var nachEntfernen = ladungen.Where(l => fzgMap.ContainsKey(l.FahrzeugId) && !schonImportiert.Contains((fzgMap[l.FahrzeugId].Id, l.Id))).ToList();
+        // earlier save, so the key matches stored rows. Each key taken is added, so a charge id
+        // repeated in the file for the same vehicle counts as already imported.
+        var nachEntfernen = ladungen.Where(l => fzgMap.ContainsKey(l.FahrzeugId) && schonImportiert.Add((fzgMap[l.FahrzeugId].Id, l.Id))).ToList();
         var dubLd = ladungen.Count - nachEntfernen.Count;
 
         // Checks the stored count plus the new charges minus one, i.e. whether the last new charge
