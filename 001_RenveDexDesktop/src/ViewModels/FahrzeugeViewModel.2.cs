@@ -66,8 +66,9 @@ public sealed partial class FahrzeugeViewModel : ListeFormularViewModel<Fahrzeug
         // A missing capacity is shown as "0". Formatting uses the current culture.
         Akku = ((decimal?)(eintrag.AkkuKwh ?? 0)).ToString();
         Erstkm = eintrag.KmAktuell.ToString();
-        // The stored value uses a dot, and the form parses with the current culture, e.g. "14,5".
-        VergleichVerbrauch = eintrag.VergleichVerbrauch.Replace('.', ',');
+        // The stored value uses a dot, and the form parses with the current culture's separator,
+        // e.g. "14,5".
+        VergleichVerbrauch = eintrag.VergleichVerbrauch.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
         Aktiv = eintrag.Aktiv;
         Baujahr = eintrag.Baujahr;
         Farbe = eintrag.Farbe;
@@ -107,7 +108,7 @@ public sealed partial class FahrzeugeViewModel : ListeFormularViewModel<Fahrzeug
         else
         {
             // beliebige gültige Dezimalzahl )
-            vergleichsverbrauch = decimal.Parse(VergleichVerbrauch);
+            vergleichsverbrauch = decimal.Parse(VergleichVerbrauch ?? "0");
             // A positive comparison consumption lets Berechnung derive the capacity. A positive
             // result replaces the entered Akku value, otherwise the entered value stays. Values of
             // zero or below are stored as 0.
